@@ -129,7 +129,6 @@ public abstract class ShortLinkManagementBase : ComponentBase
         if (await TryChangeAsync(() => ShortUrlAppService.CreateAsync(NewEntity)))
         {
             IsCreateDialogOpen = false;
-            await GetShortUrlsAsync();
             await ShowMessageAsync(L["SavedSuccessfully"]);
         }
     }
@@ -165,7 +164,6 @@ public abstract class ShortLinkManagementBase : ComponentBase
         if (await TryChangeAsync(() => ShortUrlAppService.UpdateAsync(EditingEntityDto.Id, EditingEntity)))
         {
             IsEditDialogOpen = false;
-            await GetShortUrlsAsync();
             await ShowMessageAsync(L["SavedSuccessfully"]);
         }
     }
@@ -192,10 +190,7 @@ public abstract class ShortLinkManagementBase : ComponentBase
     {
         var shortUrl = deletingEntity!;
         await OnDeleteDialogOpenChanged(false);
-        if (await TryChangeAsync(() => ShortUrlAppService.DeleteAsync(shortUrl.Id)))
-        {
-            await GetShortUrlsAsync();
-        }
+        await TryChangeAsync(() => ShortUrlAppService.DeleteAsync(shortUrl.Id));
     }
 
     protected async Task CopyShortLinkAsync(string url, bool notify)
@@ -219,13 +214,14 @@ public abstract class ShortLinkManagementBase : ComponentBase
         url.Length > TrimmedUrlLength ? url[..TrimmedUrlLength] + "…" : url;
 
     /// <summary>
-    /// Shows the service's message when it refuses the change, and tells whether it succeeded.
+    /// Reloads the list after the change, or shows the service's message when it refuses it.
     /// </summary>
     private async Task<bool> TryChangeAsync(Func<Task> change)
     {
         try
         {
             await change();
+            await GetShortUrlsAsync();
             return true;
         }
         catch (ArgumentException exception)

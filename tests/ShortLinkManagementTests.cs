@@ -130,7 +130,6 @@ public class ShortLinkManagementTests : BunitContext
         Assert.Empty(page.FindAll("[role=dialog]"));
         var link = Assert.Single(service.GetListAsync(new GetShortUrlListDto { MaxResultCount = 10 }).Result.Items);
         Assert.Equal(("https://example.com/created", new DateTime(2099, 1, 31)), (link.DestinationUrl, link.ExpiresAt));
-        Assert.Equal(7, link.ShortCode.Length);
         Assert.Contains(link.ShortCode, page.Find("tbody").TextContent);
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
@@ -11,9 +10,7 @@ namespace ShortLinkGenerator.Tests;
 
 public class ShortUrlAppServiceTests
 {
-    private readonly ShortUrlAppService service = new(new ConfigurationBuilder()
-        .AddInMemoryCollection(new Dictionary<string, string?> { ["ShortLinkGenerator:BaseUrl"] = "http://localhost:5080/s/" })
-        .Build());
+    private readonly ShortUrlAppService service = new(new ConfigurationBuilder().Build());
 
     [Fact]
     public async Task FilterFindsCodeOrUrlAndTotalCountsBeforePaging()
