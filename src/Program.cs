@@ -10,6 +10,7 @@ using ValdeRa.ZalnoLor.UI.Blazor.Authentication;
 using ValdeRa.ZalnoLor.ZalnoLor.ShortLinkGenerator;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves blazor.web.js to `dotnet run` in any environment, not only in Development.
 builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();

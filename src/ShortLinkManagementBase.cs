@@ -20,6 +20,7 @@ public abstract class ShortLinkManagementBase : ComponentBase
 {
     private const int TrimmedUrlLength = 60;
 
+    private string? currentSorting;
     private ShortUrlDto? deletingEntity;
 
     [Inject] protected IStringLocalizer<ShortLinkGeneratorResource> L { get; set; } = default!;
@@ -37,7 +38,6 @@ public abstract class ShortLinkManagementBase : ComponentBase
     protected int PageIndex { get; private set; }
     protected int PageSize { get; } = 10;
     protected int TotalCount { get; private set; }
-    protected string? CurrentSorting { get; private set; }
     protected string FilterText { get; set; } = string.Empty;
     protected bool HasActiveFilters { get; private set; }
 
@@ -67,7 +67,7 @@ public abstract class ShortLinkManagementBase : ComponentBase
         var result = await ShortUrlAppService.GetListAsync(new GetShortUrlListDto
         {
             Filter = FilterText,
-            Sorting = CurrentSorting,
+            Sorting = currentSorting,
             SkipCount = PageIndex * PageSize,
             MaxResultCount = PageSize
         });
@@ -101,7 +101,7 @@ public abstract class ShortLinkManagementBase : ComponentBase
 
     protected Task OnSortChangedAsync(SbSort sort)
     {
-        CurrentSorting = sort.Direction == SbSortDirection.Descending ? sort.Field + " DESC" : sort.Field;
+        currentSorting = sort.Direction == SbSortDirection.Descending ? sort.Field + " DESC" : sort.Field;
         return ApplyFiltersAsync();
     }
 
