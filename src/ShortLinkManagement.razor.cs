@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
@@ -140,9 +139,7 @@ public class ShortLinkManagement : ShortLinkManagementBase
     private void BuildGrid(RenderTreeBuilder builder)
     {
         builder.OpenComponent<SbDataGrid<ShortUrlDto>>(0);
-        // The cast matches the grid's Items parameter type. AddComponentParameter passes the value
-        // as given, so a mismatched type only fails when the grid's parameters are set.
-        builder.AddComponentParameter(1, "Items", (IEnumerable<ShortUrlDto>)ShortUrlList);
+        builder.AddComponentParameter(1, "Items", ShortUrlList);
         builder.AddComponentParameter(2, "Loading", IsLoading);
         builder.AddComponentParameter(3, "Striped", true);
         builder.AddComponentParameter(4, "Hoverable", true);
