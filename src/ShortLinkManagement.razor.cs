@@ -30,7 +30,7 @@ namespace ValdeRa.ZalnoLor.ShortLinkGenerator.Blazor.Pages.ShortLinkGenerator;
 /// Viewing the page requires this policy. Create, edit and delete are also gated by the permission
 /// flags checked during rendering, while copying a link is shown to everyone who can open the page.
 /// </summary>
-[Authorize("ShortLinkGenerator.ShortLinks")]
+[Authorize(ShortLinkGeneratorPermissions.ShortLinks)]
 [Route("/short-link/short-links")]
 public class ShortLinkManagement : ShortLinkManagementBase
 {
